@@ -44,7 +44,7 @@ namespace ManageExcel
 
         public void CreatSingleShet(string shetName)
         {
-            sheet = hssfworkbook.CreateSheet(PretyXLS.ToSafeSheetName(shetName));
+            sheet = hssfworkbook.CreateSheet(ToSafeSheetName(shetName));
         }
 
         private static string ToSafeSheetName(string originalName)
@@ -331,7 +331,7 @@ namespace ManageExcel
 
         public void AddShet(DataTable dt, short headerRowColorIndex, short alternateRowColorIndex, string sheetName, bool withAltColor= true)
         {
-            ISheet sheet = hssfworkbook.CreateSheet(PretyXLS.ToSafeSheetName(sheetName));
+            ISheet sheet = hssfworkbook.CreateSheet(ToSafeSheetName(sheetName));
             sheet.HorizontallyCenter = true;
             sheet.VerticallyCenter = true;
             sheet.DisplayGridlines = true;
