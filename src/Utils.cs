@@ -19,7 +19,7 @@ namespace ManageExcel
 
             // Removing rows by index inside the loop is allowed because GetRow is called afresh
             // each time and a missing row returns null.
-            for (var r = 1; r < printer.sheet.LastRowNum; r++)
+            for (var r = 1; r <= printer.sheet.LastRowNum; r++)
             {
 
                 var row = printer.sheet.GetRow(r);
