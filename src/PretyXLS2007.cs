@@ -85,11 +85,10 @@ namespace ManageExcel
                 if (!isInt) isDouble = double.TryParse(celula.Value, out x);
                 if (isInt) { cell.SetCellType(CellType.Numeric); cell.SetCellValue(i); }
                 if (isDouble) { cell.SetCellType(CellType.Numeric); cell.SetCellValue(x); }
-                if (celula.CollSpan > 0 || celula.RowSpan > 0)
+                if (celula.CollSpan > 1 || celula.RowSpan > 1)
                 {
-                    // A merge is added when either span is positive, and a span of 0 or 1 adds
-                    // nothing to the end index, so CollSpan 3 at column 2 on row 5 merges columns
-                    // 2 to 4 of row 5 only.
+                    // A merge is added only when a span covers more than one cell, so CollSpan 3
+                    // at column 2 on row 5 merges columns 2 to 4 of row 5 only.
                     sheet.AddMergedRegion(new CellRangeAddress(row.RowNum, row.RowNum + (celula.RowSpan > 1 ? celula.RowSpan - 1 : 0), celCounter, celCounter + (celula.CollSpan > 1 ? celula.CollSpan - 1 : 0)));
                 }
                 // Advancing by CollSpan keeps the next cell after the merged block; a CollSpan of
@@ -127,7 +126,7 @@ namespace ManageExcel
                 if (!isInt) isDouble = double.TryParse(celula.Value, out x);
                 if (isInt) { cell.SetCellType(CellType.Numeric); cell.SetCellValue(i); }
                 if (isDouble) { cell.SetCellType(CellType.Numeric); cell.SetCellValue(x); }
-                if (celula.CollSpan > 0 || celula.RowSpan > 0)
+                if (celula.CollSpan > 1 || celula.RowSpan > 1)
                 {
                     sheet.AddMergedRegion(new CellRangeAddress(rownum, rownum + (celula.RowSpan > 1 ? celula.RowSpan - 1 : 0), celCounter, celCounter + (celula.CollSpan > 1 ? celula.CollSpan - 1 : 0)));
                 }
@@ -161,7 +160,7 @@ namespace ManageExcel
                 if (!isInt) isDouble = double.TryParse(celula.Value, out x);
                 if (isInt) { cell.SetCellType(CellType.Numeric); cell.SetCellValue(i); }
                 if (isDouble) { cell.SetCellType(CellType.Numeric); cell.SetCellValue(x); }
-                if (celula.CollSpan > 0 || celula.RowSpan > 0)
+                if (celula.CollSpan > 1 || celula.RowSpan > 1)
                 {
                     sheet.AddMergedRegion(new CellRangeAddress(rowIndex, rowIndex + (celula.RowSpan > 1 ? celula.RowSpan - 1 : 0), celCounter, celCounter + (celula.CollSpan > 1 ? celula.CollSpan - 1 : 0)));
                 }
@@ -197,7 +196,7 @@ namespace ManageExcel
                 if (!isInt) isDouble = double.TryParse(celula.Value, out x);
                 if (isInt) { cell.SetCellType(CellType.Numeric); cell.SetCellValue(i); }
                 if (isDouble) { cell.SetCellType(CellType.Numeric); cell.SetCellValue(x); }
-                if (celula.CollSpan > 0 || celula.RowSpan > 0)
+                if (celula.CollSpan > 1 || celula.RowSpan > 1)
                 {
                     sheet.AddMergedRegion(new CellRangeAddress(rowIndex, rowIndex + (celula.RowSpan > 1 ? celula.RowSpan - 1 : 0), celCounter, celCounter + (celula.CollSpan > 1 ? celula.CollSpan - 1 : 0)));
                 }
@@ -220,7 +219,7 @@ namespace ManageExcel
             {
                 ICell cell = row.CreateCell(celCounter);
                 cell.SetCellValue(celula.Value);
-                if (celula.CollSpan > 0 || celula.RowSpan > 0)
+                if (celula.CollSpan > 1 || celula.RowSpan > 1)
                 {
                     sheet.AddMergedRegion(new CellRangeAddress(rownum, rownum + (celula.RowSpan > 1 ? celula.RowSpan - 1 : 0), celCounter, celCounter + (celula.CollSpan > 1 ? celula.CollSpan - 1 : 0)));
                 }
@@ -279,7 +278,7 @@ namespace ManageExcel
                     if (!isInt) isDouble = double.TryParse(celula.Value, out x);
                     if (isInt) { cell.SetCellType(CellType.Numeric); cell.SetCellValue(i); }
                     if (isDouble) { cell.SetCellType(CellType.Numeric); cell.SetCellValue(x); }
-                    if (celula.CollSpan > 0 || celula.RowSpan > 0)
+                    if (celula.CollSpan > 1 || celula.RowSpan > 1)
                     {
                         sheet.AddMergedRegion(new CellRangeAddress(rownum, rownum + (celula.RowSpan > 1 ? celula.RowSpan - 1 : 0), celCounter, celCounter + (celula.CollSpan > 1 ? celula.CollSpan - 1 : 0)));
                     }
@@ -324,9 +323,11 @@ namespace ManageExcel
         }
 
         public void AddShet(DataTable dt, short headerRowColorIndex, short alternateRowColorIndex, bool withAltColor= true) {
-             // Tables without a name get a fixed sheet name, so several unnamed tables would ask
-             // for the same name.
-             AddShet(dt, headerRowColorIndex, alternateRowColorIndex, string.IsNullOrWhiteSpace(dt.TableName) ? "Nova folha" : dt.TableName, withAltColor);
+             // Tables without a name get "Nova folha", numbered from 2 while that name is taken.
+             string sheetName = string.IsNullOrWhiteSpace(dt.TableName) ? "Nova folha" : dt.TableName;
+             for (int n = 2; string.IsNullOrWhiteSpace(dt.TableName) && hssfworkbook.GetSheet(sheetName) != null; n++)
+                 sheetName = "Nova folha " + n;
+             AddShet(dt, headerRowColorIndex, alternateRowColorIndex, sheetName, withAltColor);
         }
 
         public void AddShet(DataTable dt, short headerRowColorIndex, short alternateRowColorIndex, string sheetName, bool withAltColor= true)

@@ -79,12 +79,13 @@ namespace ManageExcel.Tests
             var excel = WithSheet();
             var tall = new Cell("tall", 1, Auto, HorizontalAlignment.Left);
             tall.SetRowSpan(2);
-            excel.AddRow(new[] { new Cell("wide", 3, Auto, HorizontalAlignment.Left), tall }, 10, 1);
+            excel.AddRow(new[] { new Cell("wide", 3, Auto, HorizontalAlignment.Left), tall, new Cell("one", 1, Auto, HorizontalAlignment.Left) }, 10, 1);
 
             var sheet = Read(excel).GetSheetAt(0);
             Assert.Equal("tall", sheet.GetRow(0).GetCell(4).StringCellValue);
             Assert.Equal("B1:D1", sheet.GetMergedRegion(0).FormatAsString());
             Assert.Equal("E1:E2", sheet.GetMergedRegion(1).FormatAsString());
+            Assert.Equal(2, sheet.NumMergedRegions);
         }
 
         [Fact]
@@ -117,20 +118,22 @@ namespace ManageExcel.Tests
             Assert.Equal("new", sheet.GetRow(3).GetCell(0).StringCellValue);
             Assert.Equal("added", sheet.GetRow(3).GetCell(1).StringCellValue);
             Assert.Equal("held", sheet.GetRow(5).GetCell(1).StringCellValue);
-            Assert.Equal("B6:C6", sheet.GetMergedRegion(3).FormatAsString());
+            Assert.Equal(1, sheet.NumMergedRegions);
+            Assert.Equal("B6:C6", sheet.GetMergedRegion(0).FormatAsString());
         }
 
         [Fact]
         public void UnformattedRowKeepsTextAndMerges()
         {
             var excel = WithSheet();
-            excel.AddRowSemFormatacao(new[] { new Cell("42", 2, IndexedColors.Yellow.Index, HorizontalAlignment.Center) }, 10, 0);
+            excel.AddRowSemFormatacao(new[] { new Cell("42", 2, IndexedColors.Yellow.Index, HorizontalAlignment.Center), new Cell("x", 1, Auto, HorizontalAlignment.Left) }, 10, 0);
 
             var sheet = Read(excel).GetSheetAt(0);
             var cell = sheet.GetRow(0).GetCell(0);
             Assert.Equal(CellType.String, cell.CellType);
             Assert.Equal(FillPattern.NoFill, cell.CellStyle.FillPattern);
             Assert.Equal("A1:B1", sheet.GetMergedRegion(0).FormatAsString());
+            Assert.Equal(1, sheet.NumMergedRegions);
         }
 
         [Fact]
@@ -164,6 +167,7 @@ namespace ManageExcel.Tests
             var wb = Read(excel);
             Assert.Equal("kept", wb.GetSheet("S").GetRow(0).GetCell(0).StringCellValue);
             Assert.Equal("y", wb.GetSheet("zero").GetRow(0).GetCell(2).StringCellValue);
+            Assert.Equal(1, wb.GetSheet("zero").NumMergedRegions);
             Assert.Null(wb.GetSheet("one").GetRow(0));
             Assert.Equal("x", wb.GetSheet("one").GetRow(1).GetCell(0).StringCellValue);
             Assert.Equal("x", wb.GetSheet("three").GetRow(3).GetCell(0).StringCellValue);
@@ -185,7 +189,7 @@ namespace ManageExcel.Tests
         public void DataTablesBecomeSheets()
         {
             var excel = new PretyXLS2007();
-            excel.AddSheets(new List<DataTable> { Table("Clientes", 2), Table("", 1) }, IndexedColors.Yellow.Index);
+            excel.AddSheets(new List<DataTable> { Table("Clientes", 2), Table("", 1), Table("", 1) }, IndexedColors.Yellow.Index);
 
             var wb = Read(excel);
             var sheet = wb.GetSheet("Clientes");
@@ -197,6 +201,7 @@ namespace ManageExcel.Tests
             Assert.Equal(FillPattern.NoFill, sheet.GetRow(2).GetCell(0).CellStyle.FillPattern);
             Assert.True(sheet.GetColumnWidth(0) > sheet.GetColumnWidth(1));
             Assert.Equal("v1", wb.GetSheet("Nova folha").GetRow(1).GetCell(0).StringCellValue);
+            Assert.NotNull(wb.GetSheet("Nova folha 2"));
         }
 
         [Fact]

@@ -29,6 +29,7 @@ namespace ManageExcel.Tests
             Assert.Equal(HorizontalAlignment.Center, result.GetRow(1).GetCell(1).CellStyle.Alignment);
             Assert.Equal(2.5, result.GetRow(2).GetCell(1).NumericCellValue);
             Assert.Equal(2, result.LastRowNum);
+            Assert.Equal(0, result.NumMergedRegions);
         }
 
         [Fact]
