@@ -317,7 +317,7 @@ namespace ManageExcel
         /// Each table becomes its own sheet; the alternate colour is off by default here, unlike
         /// the single-table overload.
         /// </summary>
-        public void AddSheets(List<DataTable> dts, short headerRowColorIndex = 22, short alternateRowColorIndex = 9, bool withAltColor = false) {
+        public void AddSheets(List<DataTable> dts, short headerRowColorIndex = HSSFColor.Grey25Percent.Index, short alternateRowColorIndex = HSSFColor.White.Index, bool withAltColor = false) {
             foreach (var dt in dts)
                 AddShet(dt, headerRowColorIndex, alternateRowColorIndex, withAltColor);
         }
@@ -396,24 +396,24 @@ namespace ManageExcel
         /// </summary>
         private void SetColorsPalete()
         {
-            palette.SetColorAtIndex(IndexedColors.Pink.Index, (byte)(255), (byte)(153), (byte)(153)); // standard bold
-            palette.SetColorAtIndex(IndexedColors.Blue.Index, (byte)(102), (byte)(178), (byte)(255)); // standard ok
+            palette.SetColorAtIndex(IndexedColors.Pink.Index, 255, 153, 153); // standard bold
+            palette.SetColorAtIndex(IndexedColors.Blue.Index, 102, 178, 255); // standard ok
 
-            palette.SetColorAtIndex(IndexedColors.Violet.Index, (byte)(204), (byte)(153), (byte)(255)); 
-            palette.SetColorAtIndex(IndexedColors.Green.Index, (byte)(153), (byte)(255), (byte)(153));     //  standard error
-            palette.SetColorAtIndex(IndexedColors.White.Index, (byte)(255), (byte)(255), (byte)(255));
+            palette.SetColorAtIndex(IndexedColors.Violet.Index, 204, 153, 255); 
+            palette.SetColorAtIndex(IndexedColors.Green.Index, 153, 255, 153);     //  standard error
+            palette.SetColorAtIndex(IndexedColors.White.Index, 255, 255, 255);
 
-            palette.SetColorAtIndex(IndexedColors.BlueGrey.Index, (byte)(128), (byte)(128), (byte)(128));
-            palette.SetColorAtIndex(IndexedColors.Yellow.Index, (byte)(255), (byte)(255), (byte)(0)); //alert
+            palette.SetColorAtIndex(IndexedColors.BlueGrey.Index, 128, 128, 128);
+            palette.SetColorAtIndex(IndexedColors.Yellow.Index, 255, 255, 0); //alert
 
-            palette.SetColorAtIndex(IndexedColors.Red.Index, (byte)(255), (byte)(51), (byte)(51));
+            palette.SetColorAtIndex(IndexedColors.Red.Index, 255, 51, 51);
 
-            palette.SetColorAtIndex(IndexedColors.Orange.Index, (byte)(204), (byte)(102), (byte)(0));
-            palette.SetColorAtIndex(IndexedColors.SeaGreen.Index, (byte)(204), (byte)(255), (byte)(204));
-            palette.SetColorAtIndex(IndexedColors.Indigo.Index, (byte)(153), (byte)(76), (byte)(0));
+            palette.SetColorAtIndex(IndexedColors.Orange.Index, 204, 102, 0);
+            palette.SetColorAtIndex(IndexedColors.SeaGreen.Index, 204, 255, 204);
+            palette.SetColorAtIndex(IndexedColors.Indigo.Index, 153, 76, 0);
 
-            palette.SetColorAtIndex(IndexedColors.LightGreen.Index, (byte)(204), (byte)(226), (byte)(198)); // LIGHT - cabecalho importação caixa
-            palette.SetColorAtIndex(IndexedColors.LightBlue.Index, (byte)(235), (byte)(240), (byte)(243)); // LIGHT - cabecalho importação debito
+            palette.SetColorAtIndex(IndexedColors.LightGreen.Index, 204, 226, 198); // LIGHT - cabecalho importação caixa
+            palette.SetColorAtIndex(IndexedColors.LightBlue.Index, 235, 240, 243); // LIGHT - cabecalho importação debito
         }
 
         /// <summary>
