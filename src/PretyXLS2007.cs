@@ -33,8 +33,6 @@ namespace ManageExcel
 
         public PretyXLS2007(XSSFWorkbook wb)
         {
-            hssfworkbook = new XSSFWorkbook();
-            UsedStyles = new List<MyCellStyles>();
             hssfworkbook = wb;
             sheet = hssfworkbook.GetSheetAt(0);
             HSSFWorkbook hw = new HSSFWorkbook();
@@ -339,9 +337,6 @@ namespace ManageExcel
             sheet.IsPrintGridlines = true;
 
 
-            // This row at LastRowNum (0 on a new sheet) is replaced by the header row created at
-            // index 0 below.
-            IRow rowEvenHeader = sheet.CreateRow(sheet.LastRowNum);
             int colCount = dt.Columns.Count;
             // These two styles are created per sheet and are not entered in UsedStyles, so they
             // are never shared with GetCellStyte.
