@@ -44,9 +44,7 @@ namespace ManageExcel
                 index++;
             }
 
-            var result = printer.AsByteArray();
-
-            return result;
+            return printer.AsByteArray();
         }
 
         /// <summary>
@@ -60,8 +58,7 @@ namespace ManageExcel
             }
             using (FileStream file = File.OpenRead(excelPath))
             {
-                var book = WorkbookFactory.Create(file);
-                return book;
+                return WorkbookFactory.Create(file);
             }
         }
 
@@ -77,8 +74,7 @@ namespace ManageExcel
             }
             using (stream)
             {
-                var book = WorkbookFactory.Create(stream);
-                return book;
+                return WorkbookFactory.Create(stream);
             }
         }
     }
