@@ -17,14 +17,14 @@ namespace ManageExcel
 {
     public class PretyXLS2007
     {
-        private XSSFWorkbook hssfworkbook = new XSSFWorkbook();
+        private XSSFWorkbook workbook = new XSSFWorkbook();
         private List<MyCellStyles> UsedStyles = new List<MyCellStyles>();
         public ISheet sheet;
         HSSFPalette palette;
 
         public PretyXLS2007()
         {
-            POIXMLProperties xmlProperties = hssfworkbook.GetProperties();
+            POIXMLProperties xmlProperties = workbook.GetProperties();
             xmlProperties.CoreProperties.Creator = "Exemplo-Sistemas";
             HSSFWorkbook hw = new HSSFWorkbook();
             palette = hw.GetCustomPalette();
@@ -33,8 +33,8 @@ namespace ManageExcel
 
         public PretyXLS2007(XSSFWorkbook wb)
         {
-            hssfworkbook = wb;
-            sheet = hssfworkbook.GetSheetAt(0);
+            workbook = wb;
+            sheet = workbook.GetSheetAt(0);
             HSSFWorkbook hw = new HSSFWorkbook();
             palette = hw.GetCustomPalette();
             SetColorsPalete();
@@ -42,7 +42,7 @@ namespace ManageExcel
 
         public void CreatSingleShet(string shetName)
         {
-            sheet = hssfworkbook.CreateSheet(ToSafeSheetName(shetName));
+            sheet = workbook.CreateSheet(ToSafeSheetName(shetName));
         }
 
         private static string ToSafeSheetName(string originalName)
@@ -227,7 +227,7 @@ namespace ManageExcel
 
         public void EvaluateAllFormulaCells()
         {
-            XSSFFormulaEvaluator.EvaluateAllFormulaCells(hssfworkbook);
+            XSSFFormulaEvaluator.EvaluateAllFormulaCells(workbook);
         }
         
         /// <summary>
@@ -251,7 +251,7 @@ namespace ManageExcel
         public void AddSheet(List<Cell[]> celulas, string shetName, int fontSize, int collbegin, int startRowIndex)
         {
             // This local sheet hides the field, so merges below go to the new sheet.
-            ISheet sheet = hssfworkbook.CreateSheet(ToSafeSheetName(shetName));
+            ISheet sheet = workbook.CreateSheet(ToSafeSheetName(shetName));
 
             int rownum = startRowIndex;
             foreach (Cell[] casa in celulas)
@@ -292,7 +292,7 @@ namespace ManageExcel
         /// </summary>
         public void AddSheetNoFormat(List<Cell[]> celulas, string shetName, int fontSize, int collbegin)
         {
-            ISheet sheet = hssfworkbook.CreateSheet(ToSafeSheetName(shetName));
+            ISheet sheet = workbook.CreateSheet(ToSafeSheetName(shetName));
 
             int rownum = sheet.LastRowNum;
             foreach (Cell[] casa in celulas)
@@ -323,14 +323,14 @@ namespace ManageExcel
         public void AddShet(DataTable dt, short headerRowColorIndex, short alternateRowColorIndex, bool withAltColor= true) {
              // Tables without a name get "Nova folha", numbered from 2 while that name is taken.
              string sheetName = string.IsNullOrWhiteSpace(dt.TableName) ? "Nova folha" : dt.TableName;
-             for (int n = 2; string.IsNullOrWhiteSpace(dt.TableName) && hssfworkbook.GetSheet(sheetName) != null; n++)
+             for (int n = 2; string.IsNullOrWhiteSpace(dt.TableName) && workbook.GetSheet(sheetName) != null; n++)
                  sheetName = "Nova folha " + n;
              AddShet(dt, headerRowColorIndex, alternateRowColorIndex, sheetName, withAltColor);
         }
 
         public void AddShet(DataTable dt, short headerRowColorIndex, short alternateRowColorIndex, string sheetName, bool withAltColor= true)
         {
-            ISheet sheet = hssfworkbook.CreateSheet(ToSafeSheetName(sheetName));
+            ISheet sheet = workbook.CreateSheet(ToSafeSheetName(sheetName));
             sheet.HorizontallyCenter = true;
             sheet.VerticallyCenter = true;
             sheet.DisplayGridlines = true;
@@ -340,12 +340,12 @@ namespace ManageExcel
             int colCount = dt.Columns.Count;
             // These two styles are created per sheet and are not entered in UsedStyles, so they
             // are never shared with GetCellStyte.
-            ICellStyle cellStyleEvenHeader = hssfworkbook.CreateCellStyle();
+            ICellStyle cellStyleEvenHeader = workbook.CreateCellStyle();
             cellStyleEvenHeader.FillForegroundColor = headerRowColorIndex;
             cellStyleEvenHeader.FillPattern = FillPattern.SolidForeground;
 
 
-            ICellStyle cellStyleAlternate = hssfworkbook.CreateCellStyle();
+            ICellStyle cellStyleAlternate = workbook.CreateCellStyle();
             cellStyleAlternate.FillForegroundColor = alternateRowColorIndex;
             cellStyleAlternate.FillPattern = FillPattern.SolidForeground;
 
@@ -429,7 +429,7 @@ namespace ManageExcel
             MyCellStyles cs = UsedStyles.FirstOrDefault(s => s.FontSize == fontSize && s.ColorIndex == npoiIndex && s.HAlignment == ha && s.VAlignment == va && s.euroCurrencyFormat == euroCurrencyFormat && s.withBorders == withBorders && s.dataFormat == dataFormat);
             if (cs == null)
             {
-                ICellStyle cellStyle = hssfworkbook.CreateCellStyle();
+                ICellStyle cellStyle = workbook.CreateCellStyle();
 
                 // The Automatic index means no fill; any other index gets a solid fill in that
                 // colour.
@@ -450,13 +450,13 @@ namespace ManageExcel
                 // The euro flag wins over dataFormat; a blank or null dataFormat leaves the
                 // default format.
                 if (euroCurrencyFormat)
-                    cellStyle.DataFormat = hssfworkbook.CreateDataFormat().GetFormat("#,##0.00\\ _€");
+                    cellStyle.DataFormat = workbook.CreateDataFormat().GetFormat("#,##0.00\\ _€");
                 else if (!string.IsNullOrWhiteSpace(dataFormat))
-                    cellStyle.DataFormat = hssfworkbook.CreateDataFormat().GetFormat(dataFormat);
+                    cellStyle.DataFormat = workbook.CreateDataFormat().GetFormat(dataFormat);
 
                 cellStyle.Alignment = ha;
                 cellStyle.VerticalAlignment = va;
-                IFont Font1 = hssfworkbook.CreateFont();
+                IFont Font1 = workbook.CreateFont();
                 // The size is cast to short for points.
                 Font1.FontHeightInPoints = (short)fontSize;
                 cellStyle.SetFont(Font1);
@@ -479,7 +479,7 @@ namespace ManageExcel
             byte[] bytes;
             using (MemoryStream memoryStream = new MemoryStream())
             {
-                hssfworkbook.Write(memoryStream);
+                workbook.Write(memoryStream);
                 // ToArray still works on a closed MemoryStream, so the bytes are read after
                 // closing.
                 memoryStream.Close();
@@ -498,7 +498,7 @@ namespace ManageExcel
             // Closing is blocked during Write so the stream stays usable to seek back to the
             // start.
             memoryStream.AllowClose = false;
-            hssfworkbook.Write(memoryStream);
+            workbook.Write(memoryStream);
             memoryStream.Flush();
             memoryStream.Seek(0, SeekOrigin.Begin);
 
